@@ -148,4 +148,92 @@ GC.SuppressFinalize(this);
 
 #endregion
 }
+
+
+public  sealed class TargetInfo : IDisposable {
+  #region Fields
+
+private int _targetId;
+private int _objectiveId;
+private string _title;
+private string _deadline;
+private string _status;
+
+#endregion
+
+  #region Properties
+
+public int TargetId {
+get {
+return _targetId;
+}
+
+set {
+_targetId = value;
+}
+}
+
+public int ObjectiveId {
+get {
+return _objectiveId;
+}
+
+set {
+_objectiveId = value;
+}
+}
+
+public string Title {
+get {
+return _title;
+}
+
+set {
+_title = value;
+}
+}
+
+public string Deadline {
+get {
+return _deadline;
+}
+
+set {
+_deadline = value;
+}
+}
+
+public string Status {
+get {
+return _status;
+}
+
+set {
+_status = value;
+}
+}
+
+#endregion
+
+#region Constructor
+
+public TargetInfo() {
+TargetId = -1;
+ObjectiveId = -1;
+Title = string.Empty;
+// The deadline is kept as text, as the form gives it.
+Deadline = string.Empty;
+Status = string.Empty;
+}
+
+#endregion
+
+#region IDisposable Implementation
+
+public void Dispose() {
+GC.SuppressFinalize(this);
+}
+
+#endregion
+}
 }
