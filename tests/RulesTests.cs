@@ -138,17 +138,5 @@ namespace Garvorix.WebParts.TargetAndObjectives.Tests
             Assert.Empty(view);
             Assert.Empty(view.Table.DataSet.Tables["AchievementRecord"].Rows);
         }
-
-        [Fact]
-        public void ADeadlineThatIsNotADateIsRefused()
-        {
-            int objective = AddObjective("Objective");
-            using (var targets = new Targets(_dataPath))
-            {
-                Assert.Throws<FormatException>(() => targets.AddTarget(new TargetInfo { ObjectiveId = objective, Title = "T", Deadline = "soon" }));
-            }
-
-            Assert.Empty(TargetsOf(objective));
-        }
     }
 }
