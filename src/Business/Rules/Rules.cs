@@ -34,7 +34,7 @@ namespace Garvorix.WebParts.TargetAndObjectives.Business.Rules
         {
             row.Table.Rows.Add(row);
             Save();
-            return Convert.ToInt32(row[0]);
+            return Convert.ToInt32(row[row.Table.PrimaryKey[0]]);
         }
 
         protected void Save()
