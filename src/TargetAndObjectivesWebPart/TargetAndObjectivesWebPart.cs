@@ -7,7 +7,6 @@ namespace Garvorix.WebParts.TargetAndObjectives.TargetAndObjectivesWebPart
     /// The web part that the host puts on a page: it loads the user control, which does all the work,
     /// and keeps the settings and licence state that the control reads and writes.
     /// </summary>
-    [ToolboxItem(false)]
     public class TargetAndObjectivesWebPart : Microsoft.SharePoint.WebPartPages.WebPart
     {
         private const string AscxPath =
